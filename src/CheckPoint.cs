@@ -1,0 +1,7 @@
+using UnityEngine;
+public class CheckPoint : MonoBehaviour {
+  /// <summary>
+  /// Public, so any script holding this checkpoint can read or replace it.
+  /// </summary>
+  public Node[] trafficNodes;
+}
