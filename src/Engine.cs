@@ -224,8 +224,8 @@ public class Engine: MonoBehaviour {
             // Level is completed
             StaticVariables.isCompleted = true;
 
-            // Raise current level
-            PlayerPrefs.SetInt("currentLevel", Menu.currentLevel + 1);
+            // Raise current level, never lowering it when a completed level is replayed
+            PlayerPrefs.SetInt("currentLevel", System.Math.Max(PlayerPrefs.GetInt("currentLevel", 0), Menu.currentLevel + 1));
             // LoadNextLevel reads the value after this increment.
             Menu.currentLevel++;
         }

@@ -111,9 +111,12 @@ public class Menu: MonoBehaviour {
         if (levelId <= currentLevel) {
 
             // If user wants to play a completed level, start at checkpoint 0
-            if (PlayerPrefs.GetInt("level" + levelId + "checkpoint", 0) == checkPointCounts[levelId]) {
+            if (levelId < currentLevel) {
                 PlayerPrefs.SetInt("level" + levelId + "checkpoint", 0);
             }
+
+            // The level scene reads the chosen level from currentLevel
+            currentLevel = levelId;
 
             // Load selected level
             SceneManager.LoadScene(levelId + 1);
