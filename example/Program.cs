@@ -38,7 +38,10 @@ public static class Example {
     // Carries out one command; each but show and wait is followed by one frame
     public static void Run(string line) {
         string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
-        if (words.Length == 0 || words[0] == "show") {
+        if (words.Length == 0) {
+            return;
+        }
+        if (words[0] == "show") {
             Show();
             return;
         }
