@@ -228,6 +228,11 @@ public class Engine: MonoBehaviour {
             PlayerPrefs.SetInt("currentLevel", System.Math.Max(PlayerPrefs.GetInt("currentLevel", 0), Menu.currentLevel + 1));
             // LoadNextLevel reads the value after this increment.
             Menu.currentLevel++;
+
+            // If the next level is a completed one, start it at checkpoint 0, as Menu.StartLevel does
+            if (Menu.currentLevel < PlayerPrefs.GetInt("currentLevel", 0)) {
+                PlayerPrefs.SetInt("level" + Menu.currentLevel + "checkpoint", 0);
+            }
         }
 
         // Else save respective checkpoint level

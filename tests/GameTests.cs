@@ -78,12 +78,14 @@ public class GameTests {
     public void StartLevelStartsUnlockedLevelsAndReplaysCompletedOnes() {
         PlayerPrefs.SetInt("currentLevel", 3);
         PlayerPrefs.SetInt("level1checkpoint", 8);
+        PlayerPrefs.SetInt("level2checkpoint", 6);
         PlayerPrefs.SetInt("level3checkpoint", 8);
         Example.Open();
         Run("Menu StartLevel 4");
         Assert.Equal(0, SceneManager.activeScene);
 
-        // A completed level starts at checkpoint 0, goes on to the next, and locks nothing again
+        // A completed level starts at checkpoint 0, goes on to the next, also from 0 when it is
+        // completed, and locks nothing again
         Run("Menu StartLevel 1");
         Assert.Equal(2, SceneManager.activeScene);
         Assert.Equal("Checkpoint 0/9", TextOf("CheckPointText"));
@@ -92,6 +94,12 @@ public class GameTests {
         }
         Run("wait 1.7");
         Assert.Equal(3, SceneManager.activeScene);
+        Assert.Equal("Checkpoint 0/7", TextOf("CheckPointText"));
+        for (int i = 1; i <= 7; i++) {
+            Run("enter CheckPoint" + i);
+        }
+        Run("wait 1.7");
+        Assert.Equal(4, SceneManager.activeScene);
         Run("Engine MainMenu");
         Assert.Equal("CHECKPOINT 8/9", TextOf("Text3"));
     }
