@@ -88,7 +88,7 @@ public class Menu: MonoBehaviour {
             int levelProgress = PlayerPrefs.GetInt("level" + currentLevel + "checkpoint", 0);
             totalProgress += levelProgress;
             GameObject.Find("Text" + currentLevel).GetComponent<Text>().text = "CHECKPOINT " + levelProgress + "/" + checkPointCounts[currentLevel];
-            GameObject.Find("Progress" + currentLevel).GetComponent<Slider>().value = (float)levelProgress / (float)checkPointCounts[currentLevel];
+            GameObject.Find("Progress" + currentLevel).GetComponent<Slider>().value = (float)levelProgress / checkPointCounts[currentLevel];
         }
 
         for (int i = currentLevel + 1; i < totalLevel; i++) {
@@ -96,7 +96,7 @@ public class Menu: MonoBehaviour {
         }
 
         // Set total progress bar value
-        progressBar.value = (float)totalProgress / (float)totalCheckPointCount * 100;
+        progressBar.value = (float)totalProgress / totalCheckPointCount * 100;
         progressText.text = "PROGRESS %" + (int)progressBar.value;
     }
 
