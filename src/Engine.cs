@@ -248,7 +248,7 @@ public class Engine: MonoBehaviour {
 
         // Scene index is level + 1 because scene 0 is the menu. Finishing level index 8 makes
         // currentLevel 9, which goes back to the menu.
-        if (Menu.currentLevel != 9) {
+        if (Menu.currentLevel != Menu.totalLevel) {
             SceneManager.LoadScene(Menu.currentLevel + 1);
         }
         else {

@@ -20,7 +20,7 @@ public class Menu: MonoBehaviour {
     /// </summary>
     int[] checkPointCounts = { 8, 9, 7, 9, 8, 7, 9, 8, 7 };
     int totalCheckPointCount = 72;
-    const int totalLevel = 9;
+    public const int totalLevel = 9;
     public static int currentLevel;
 
     public RectTransform levels;
